@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace GsConfigTool;
+
+public partial class App : Application
+{
+}
