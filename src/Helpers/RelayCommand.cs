@@ -2,6 +2,27 @@ using System.Windows.Input;
 
 namespace GsConfigTool.ViewModels;
 
+public class RelayCommand : ICommand
+{
+    private readonly Action _execute;
+    private readonly Func<bool> _canExecute;
+
+    public RelayCommand(Action execute, Func<bool> canExecute = null)
+    {
+        _execute = execute;
+        _canExecute = canExecute;
+    }
+
+    public event EventHandler CanExecuteChanged
+    {
+        add => CommandManager.RequerySuggested += value;
+        remove => CommandManager.RequerySuggested -= value;
+    }
+
+    public bool CanExecute(object parameter) => _canExecute?.Invoke() ?? true;
+    public void Execute(object parameter) => _execute();
+}
+
 public class RelayCommand<T> : ICommand
 {
     private readonly Action<T> _execute;

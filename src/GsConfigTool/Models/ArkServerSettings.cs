@@ -243,6 +243,24 @@ namespace GsConfigTool.Models
         public float SpawnPercentageChance { get; set; } = 1f;
     }
 
+    public class ArkClusterSettings
+    {
+        public string ClusterID { get; set; } = "";
+        public string ClusterPassword { get; set; } = "";
+        public bool PreventDownloadSurvivors { get; set; } = false;
+        public bool PreventDownloadItems { get; set; } = false;
+        public bool PreventDownloadDinos { get; set; } = false;
+        public bool PreventUploadSurvivors { get; set; } = false;
+        public bool PreventUploadItems { get; set; } = false;
+        public bool PreventUploadDinos { get; set; } = false;
+        public bool NoTributeDownloads { get; set; } = false;
+        public int TributeItemExpirationSeconds { get; set; } = 86400;
+        public int TributeDinoExpirationSeconds { get; set; } = 86400;
+        public int TributeCharacterExpirationSeconds { get; set; } = 0;
+        public bool bAllowUnlimitedRespecs { get; set; } = false;
+        public int MaxTribeLogs { get; set; } = 400;
+    }
+
     public class ArkRCONSettings
     {
         public bool RCONEnabled { get; set; } = false;

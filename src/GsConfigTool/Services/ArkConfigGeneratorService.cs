@@ -239,7 +239,7 @@ public static class ArkConfigGeneratorService
         if (s.RCON.RCONEnabled)
         {
             sb.AppendLine();
-            sb.AppendLine("[RCONEnabled]");
+            sb.AppendLine("[ServerSettings]");
             sb.AppendLine($"RCONEnabled={B(s.RCON.RCONEnabled)}");
             sb.AppendLine($"RCONPort={s.RCON.RCONPort}");
             sb.AppendLine($"RCONServerGameLogBuffer={s.RCON.RCONServerGameLogBuffer}");

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Text.Json;
 using System.Windows.Input;
 using GsConfigTool.Helpers;
@@ -75,6 +76,7 @@ public class ArkConfigViewModel : BaseViewModel
         LoadTemplateCommand = new RelayCommand<ServerTemplate>(LoadTemplate);
         ImportConfigCommand = new RelayCommand(ImportConfig);
         ResetPerLevelStatsCommand = new RelayCommand(ResetPerLevelStats);
+        ResetCommand = new RelayCommand(ResetToDefaults);
 
         GeneratePreview();
     }
@@ -280,6 +282,7 @@ public class ArkConfigViewModel : BaseViewModel
     public ICommand LoadTemplateCommand { get; }
     public ICommand ImportConfigCommand { get; }
     public ICommand ResetPerLevelStatsCommand { get; }
+    public ICommand ResetCommand { get; }
 
     private void MarkDirty() { IsDirty = true; GeneratePreview(); }
 
@@ -529,6 +532,17 @@ public class ArkConfigViewModel : BaseViewModel
         _settings.PerLevelStats = new PerLevelStats();
         PerLevelRows.Clear();
         foreach (var r in BuildPerLevelRows()) PerLevelRows.Add(r);
+        MarkDirty();
+    }
+
+    private void ResetToDefaults()
+    {
+        var result = System.Windows.MessageBox.Show("Alle Einstellungen auf Standard zurücksetzen?", "Zurücksetzen",
+            System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning);
+        if (result != System.Windows.MessageBoxResult.Yes) return;
+
+        _settings = new ArkServerSettings();
+        RefreshAllProperties();
         MarkDirty();
     }
 }

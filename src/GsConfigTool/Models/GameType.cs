@@ -1,0 +1,8 @@
+namespace GsConfigTool.Models;
+
+public enum GameType
+{
+    ArkSurvivalEvolved,
+    ArkSurvivalAscended,
+    Palworld
+}

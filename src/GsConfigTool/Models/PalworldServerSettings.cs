@@ -1,0 +1,61 @@
+namespace GsConfigTool.Models;
+
+/// <summary>PalWorldSettings.ini options, defaults as in Palworld's DefaultPalWorldSettings.ini</summary>
+public class PalworldServerSettings
+{
+    public string Difficulty { get; set; } = "None";
+    public float DayTimeSpeedRate { get; set; } = 1.0f;
+    public float NightTimeSpeedRate { get; set; } = 1.0f;
+    public float ExpRate { get; set; } = 1.0f;
+    public float PalCaptureRate { get; set; } = 1.0f;
+    public float PalSpawnNumRate { get; set; } = 1.0f;
+    public float PalDamageRateAttack { get; set; } = 1.0f;
+    public float PalDamageRateDefense { get; set; } = 1.0f;
+    public float PlayerDamageRateAttack { get; set; } = 1.0f;
+    public float PlayerDamageRateDefense { get; set; } = 1.0f;
+    public float PlayerStomachDecreaseRate { get; set; } = 1.0f;
+    public float PlayerStaminaDecreaseRate { get; set; } = 1.0f;
+    public float PlayerAutoHPRegeneRate { get; set; } = 1.0f;
+    public float PlayerAutoHpRegeneRateInSleep { get; set; } = 1.0f;
+    public float PalStomachDecreaseRate { get; set; } = 1.0f;
+    public float PalStaminaDecreaseRate { get; set; } = 1.0f;
+    public float PalAutoHPRegeneRate { get; set; } = 1.0f;
+    public float PalAutoHpRegeneRateInSleep { get; set; } = 1.0f;
+    public float BuildObjectDamageRate { get; set; } = 1.0f;
+    public float BuildObjectDeteriorationDamageRate { get; set; } = 1.0f;
+    public float CollectionDropRate { get; set; } = 1.0f;
+    public float CollectionObjectHpRate { get; set; } = 1.0f;
+    public float CollectionObjectRespawnSpeedRate { get; set; } = 1.0f;
+    public float EnemyDropItemRate { get; set; } = 1.0f;
+    public string DeathPenalty { get; set; } = "All";
+    public bool bEnablePlayerToPlayerDamage { get; set; } = false;
+    public bool bEnableFriendlyFire { get; set; } = false;
+    public bool bEnableInvaderEnemy { get; set; } = true;
+    public bool bActiveUNKO { get; set; } = false;
+    public bool bEnableAimAssistPad { get; set; } = true;
+    public bool bEnableAimAssistKeyboard { get; set; } = false;
+    public int DropItemMaxNum { get; set; } = 3000;
+    public int BaseCampMaxNum { get; set; } = 128;
+    public int BaseCampWorkerMaxNum { get; set; } = 15;
+    public float DropItemAliveForPlayerTime { get; set; } = 1.0f;
+    public bool bIsPvP { get; set; } = false;
+    public bool bCanPickupOtherGuildDeathPenaltyDrop { get; set; } = false;
+    public bool bEnableNonLoginPenalty { get; set; } = true;
+    public bool bEnableFastTravel { get; set; } = true;
+    public bool bIsStartLocationSelectByMap { get; set; } = true;
+    public bool bExistPlayerAfterLogout { get; set; } = false;
+    public bool bEnableDefenseOtherGuildPlayer { get; set; } = false;
+    public int CoopPlayerMaxNum { get; set; } = 4;
+    public int ServerPlayerMaxNum { get; set; } = 32;
+    public string ServerName { get; set; } = "Default Palworld Server";
+    public string ServerDescription { get; set; } = "";
+    public string AdminPassword { get; set; } = "";
+    public string ServerPassword { get; set; } = "";
+    public int PublicPort { get; set; } = 8211;
+    public string PublicIP { get; set; } = "";
+    public bool RCONEnabled { get; set; } = false;
+    public int RCONPort { get; set; } = 25575;
+    public string Region { get; set; } = "";
+    public bool bUseAuth { get; set; } = true;
+    public string BanListURL { get; set; } = "https://api.palworldgame.com/api/banlist.txt";
+}
