@@ -46,6 +46,8 @@ public class PalworldConfigViewModel : BaseViewModel
         SaveAsFileCommand = new RelayCommand(SaveAsFile);
         CopyConfigCommand = new RelayCommand(() => CopyToClipboard(GeneratedConfig));
         GoBackCommand = new RelayCommand(() => _main.NavigateTo("Home"));
+        ImportConfigCommand = new RelayCommand(ImportConfig);
+        LoadTemplateCommand = new RelayCommand<ServerTemplate>(LoadTemplate);
 
         GeneratePreview();
     }
@@ -127,10 +129,14 @@ public class PalworldConfigViewModel : BaseViewModel
 
     public string GeneratedConfig { get => _generatedConfig; private set => SetField(ref _generatedConfig, value); }
 
+    public IReadOnlyList<ServerTemplate> Templates => TemplateService.GetPalworldTemplates();
+
     public ICommand SaveCommand { get; }
     public ICommand SaveAsFileCommand { get; }
     public ICommand CopyConfigCommand { get; }
     public ICommand GoBackCommand { get; }
+    public ICommand ImportConfigCommand { get; }
+    public ICommand LoadTemplateCommand { get; }
 
     private void MarkDirty() { IsDirty = true; GeneratePreview(); }
     public void GeneratePreview() => GeneratedConfig = PalworldConfigGeneratorService.Generate(_settings);
@@ -158,6 +164,40 @@ public class PalworldConfigViewModel : BaseViewModel
             File.WriteAllText(dlg.FileName, PalworldConfigGeneratorService.Generate(_settings));
             System.Windows.MessageBox.Show($"Config gespeichert:\n{dlg.FileName}", "Export erfolgreich", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
         }
+    }
+
+    private void ImportConfig()
+    {
+        var dlg = new Microsoft.Win32.OpenFileDialog
+        {
+            Title = "PalWorldSettings.ini importieren",
+            Filter = "INI Files (*.ini)|*.ini|All Files (*.*)|*.*",
+            FileName = "PalWorldSettings.ini"
+        };
+        if (dlg.ShowDialog() != true) return;
+
+        var prevName = _settings.ServerName;
+        _settings = ConfigImportService.ImportPalworld(File.ReadAllText(dlg.FileName));
+        if (string.IsNullOrEmpty(_settings.ServerName)) _settings.ServerName = prevName;
+
+        OnPropertyChanged(string.Empty);
+        MarkDirty();
+        System.Windows.MessageBox.Show("Config erfolgreich importiert!", "Import", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
+    }
+
+    private void LoadTemplate(ServerTemplate template)
+    {
+        if (template?.PalSettings == null) return;
+        var result = System.Windows.MessageBox.Show(
+            $"Template \"{template.Name}\" laden?\nAlle aktuellen Einstellungen werden überschrieben!",
+            "Template laden", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);
+        if (result != System.Windows.MessageBoxResult.Yes) return;
+
+        var currentName = _settings.ServerName;
+        _settings = template.PalSettings;
+        _settings.ServerName = currentName;
+        OnPropertyChanged(string.Empty);
+        MarkDirty();
     }
 
     private static void CopyToClipboard(string text)
