@@ -224,14 +224,14 @@ public class ArkConfigViewModel : BaseViewModel
             ? Engrams
             : Engrams.Where(e =>
                 e.DisplayName.Contains(EngramSearch, StringComparison.OrdinalIgnoreCase) ||
-                e.EngramClassName.Contains(EngramSearch, StringComparison.OrdinalIgnoreCase));
+                e.EngramClassName.Contains(EngramSearch, StringComparison.OrdinalIgnoreCase)).ToList();
 
     public IEnumerable<CreatureMultiplier> FilteredCreatures =>
         string.IsNullOrWhiteSpace(CreatureSearch)
             ? Creatures
             : Creatures.Where(c =>
                 c.DisplayName.Contains(CreatureSearch, StringComparison.OrdinalIgnoreCase) ||
-                c.DinoClassName.Contains(CreatureSearch, StringComparison.OrdinalIgnoreCase));
+                c.DinoClassName.Contains(CreatureSearch, StringComparison.OrdinalIgnoreCase)).ToList();
 
     // ─── Templates ───────────────────────────────────────────────
     public IReadOnlyList<ServerTemplate> Templates => TemplateService.GetArkTemplates();
