@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace GsConfigTool.Views;
+
+public partial class HomePage : UserControl
+{
+    public HomePage()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace GsConfigTool.Views;
+
+public partial class PalworldConfigPage : UserControl
+{
+    public PalworldConfigPage()
+    {
+        InitializeComponent();
+    }
+}
