@@ -12,7 +12,7 @@ public class PalworldConfigTests
 
         var lines = PalworldConfigGeneratorService.Generate(s).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
-        Assert.Equal(["[/Script/Pal.PalGameWorldSettings]"], lines[..1]);
+        Assert.Equal("[/Script/Pal.PalGameWorldSettings]", lines[0]);
         Assert.Equal(2, lines.Length);
         Assert.StartsWith("OptionSettings=(Difficulty=None,", lines[1]);
         Assert.EndsWith(")", lines[1]);
