@@ -8,7 +8,7 @@ public class PalworldConfigTests
     [Fact]
     public void Generate_WritesOneOptionSettingsLine()
     {
-        var s = new PalworldServerSettings { ServerName = "Pal Insel", ExpRate = 2f, bIsPvP = true, ServerPlayerMaxNum = 1, RCONPort = 25576, PlayerStomachDecreaseRate = 0.5f };
+        var s = new PalworldServerSettings { ServerName = "Pal Insel", ExpRate = 2f, bIsPvP = true, ServerPlayerMaxNum = 1, RCONPort = 25576, PlayerStomachDecreaseRate = 0.5f, DropItemAliveForPlayerTime = 2f };
 
         var lines = PalworldConfigGeneratorService.Generate(s).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
@@ -22,6 +22,7 @@ public class PalworldConfigTests
         Assert.Contains(",ServerName=\"Pal Insel\",", lines[1]);
         Assert.Contains(",RCONPort=25576,", lines[1]);
         Assert.Contains(",PlayerStomachDecreaceRate=0.500000,", lines[1]);
+        Assert.Contains(",DropItemAliveMaxHours=2.000000,", lines[1]);
     }
 
     [Fact]

@@ -61,7 +61,7 @@ public static class PalworldConfigGeneratorService
             "DropItemMaxNum_UNKO=100",
             $"BaseCampMaxNum={s.BaseCampMaxNum}",
             $"BaseCampWorkerMaxNum={s.BaseCampWorkerMaxNum}",
-            $"DropItemAliveForPlayerTime={F(s.DropItemAliveForPlayerTime)}",
+            $"DropItemAliveMaxHours={F(s.DropItemAliveForPlayerTime)}",
             $"bIsMultiplay={B(s.ServerPlayerMaxNum > 1)}",
             $"bIsPvP={B(s.bIsPvP)}",
             $"bCanPickupOtherGuildDeathPenaltyDrop={B(s.bCanPickupOtherGuildDeathPenaltyDrop)}",
