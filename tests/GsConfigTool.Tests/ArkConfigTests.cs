@@ -44,7 +44,10 @@ public class ArkConfigTests
         Assert.DoesNotContain("ServerPassword=", ArkConfigGeneratorService.Generate(s).gameUserSettings);
 
         s.ServerPassword = "geheim";
-        Assert.Contains("ServerPassword=geheim", ArkConfigGeneratorService.Generate(s).gameUserSettings);
+        var gus = ArkConfigGeneratorService.Generate(s).gameUserSettings;
+        Assert.Contains("ServerPassword=geheim", gus);
+        Assert.Equal("[ServerSettings]", SectionOf(gus, "ServerPassword"));
+        Assert.Equal("[ServerSettings]", SectionOf(gus, "ServerAdminPassword"));
     }
 
     [Fact]
@@ -64,12 +67,13 @@ public class ArkConfigTests
     public void Generate_SkipsDisabledCreatures()
     {
         var s = new ArkServerSettings();
-        s.CreatureMultipliers.Add(new CreatureMultiplier { DinoClassName = "Rex_Character_BP_C", DinoDamageMultiplier = 2f });
+        s.CreatureMultipliers.Add(new CreatureMultiplier { DinoClassName = "Rex_Character_BP_C", DinoDamageMultiplier = 2f, TamingSpeedMultiplier = 3f });
         s.CreatureMultipliers.Add(new CreatureMultiplier { DinoClassName = "Raptor_Character_BP_C", Disabled = true });
 
         var gameIni = ArkConfigGeneratorService.Generate(s).gameIni;
 
         Assert.Contains("DinoClassDamageMultipliers=(ClassName=\"Rex_Character_BP_C\",Multiplier=2.000000)", gameIni);
+        Assert.Contains("TamedDinoClassDamageMultipliers=(ClassName=\"Rex_Character_BP_C\",Multiplier=2.000000)", gameIni);
         Assert.DoesNotContain("Raptor_Character_BP_C", gameIni);
     }
 

@@ -8,7 +8,7 @@ public class PalworldConfigTests
     [Fact]
     public void Generate_WritesOneOptionSettingsLine()
     {
-        var s = new PalworldServerSettings { ServerName = "Pal Insel", ExpRate = 2f, bIsPvP = true, ServerPlayerMaxNum = 1, RCONPort = 25576, PlayerStomachDecreaseRate = 0.5f, DropItemAliveForPlayerTime = 2f };
+        var s = new PalworldServerSettings { ServerName = "Pal \"Insel\"", ExpRate = 2f, bIsPvP = true, ServerPlayerMaxNum = 1, RCONPort = 25576, PlayerStomachDecreaseRate = 0.5f, DropItemAliveForPlayerTime = 2f };
 
         var lines = PalworldConfigGeneratorService.Generate(s).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
@@ -19,7 +19,7 @@ public class PalworldConfigTests
         Assert.Contains(",ExpRate=2.000000,", lines[1]);
         Assert.Contains(",bIsPvP=True,", lines[1]);
         Assert.Contains(",bIsMultiplay=False,", lines[1]);
-        Assert.Contains(",ServerName=\"Pal Insel\",", lines[1]);
+        Assert.Contains(",ServerName=\"Pal \\\"Insel\\\"\",", lines[1]);
         Assert.Contains(",RCONPort=25576,", lines[1]);
         Assert.Contains(",PlayerStomachDecreaceRate=0.500000,", lines[1]);
         Assert.Contains(",DropItemAliveMaxHours=2.000000,", lines[1]);
@@ -31,7 +31,7 @@ public class PalworldConfigTests
         var s = new PalworldServerSettings
         {
             Difficulty = "Difficult", DeathPenalty = "Item", ExpRate = 3.5f, PalCaptureRate = 2f, bIsPvP = true,
-            bUseAuth = false, ServerName = "Pal Insel", AdminPassword = "admin", PublicPort = 8212,
+            bUseAuth = false, ServerName = "Pal \"Insel\", Nord", ServerDescription = "Bauen, Kämpfen", AdminPassword = "admin", PublicPort = 8212,
             ServerPlayerMaxNum = 16, RCONEnabled = true, BaseCampWorkerMaxNum = 20
         };
 
@@ -43,7 +43,8 @@ public class PalworldConfigTests
         Assert.Equal(2f, imported.PalCaptureRate);
         Assert.True(imported.bIsPvP);
         Assert.False(imported.bUseAuth);
-        Assert.Equal("Pal Insel", imported.ServerName);
+        Assert.Equal("Pal \"Insel\", Nord", imported.ServerName);
+        Assert.Equal("Bauen, Kämpfen", imported.ServerDescription);
         Assert.Equal("admin", imported.AdminPassword);
         Assert.Equal(8212, imported.PublicPort);
         Assert.Equal(16, imported.ServerPlayerMaxNum);

@@ -38,7 +38,7 @@ public static class ArkConfigGeneratorService
             if (cm.Disabled) continue;
             sb.AppendLine($"DinoClassDamageMultipliers=(ClassName=\"{cm.DinoClassName}\",Multiplier={F(cm.DinoDamageMultiplier)})");
             sb.AppendLine($"DinoClassResistanceMultipliers=(ClassName=\"{cm.DinoClassName}\",Multiplier={F(cm.DinoResistanceMultiplier)})");
-            sb.AppendLine($"TamedDinoClassDamageMultipliers=(ClassName=\"{cm.DinoClassName}\",Multiplier={F(cm.TamingSpeedMultiplier)})");
+            sb.AppendLine($"TamedDinoClassDamageMultipliers=(ClassName=\"{cm.DinoClassName}\",Multiplier={F(cm.DinoDamageMultiplier)})");
         }
 
         // PerLevelStatsMultiplier (only emit when the custom curves are active)
@@ -130,6 +130,9 @@ public static class ArkConfigGeneratorService
         sb.AppendLine($"KickIdlePlayersPeriod={F(s.KickIdlePlayersPeriod)}");
         sb.AppendLine($"DifficultyOffset={F(s.DifficultyOffset)}");
         sb.AppendLine($"OverrideOfficialDifficulty={F(s.OverrideOfficialDifficulty)}");
+        if (!string.IsNullOrWhiteSpace(s.ServerPassword))
+            sb.AppendLine($"ServerPassword={s.ServerPassword}");
+        sb.AppendLine($"ServerAdminPassword={s.AdminPassword}");
 
         sb.AppendLine($"XPMultiplier={F(s.XPMultiplier)}");
         sb.AppendLine($"TamingSpeedMultiplier={F(s.TamingSpeedMultiplier)}");
@@ -198,9 +201,6 @@ public static class ArkConfigGeneratorService
         sb.AppendLine("[SessionSettings]");
         sb.AppendLine($"SessionName={s.ServerName}");
         sb.AppendLine($"MaxPlayers={s.MaxPlayers}");
-        if (!string.IsNullOrWhiteSpace(s.ServerPassword))
-            sb.AppendLine($"ServerPassword={s.ServerPassword}");
-        sb.AppendLine($"ServerAdminPassword={s.AdminPassword}");
         sb.AppendLine($"QueryPort={s.QueryPort}");
 
         sb.AppendLine();

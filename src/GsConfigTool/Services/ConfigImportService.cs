@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.RegularExpressions;
 using GsConfigTool.Models;
 
 namespace GsConfigTool.Services;
@@ -19,12 +20,12 @@ public static class ConfigImportService
 
         // GameUserSettings [SessionSettings]
         settings.ServerName     = gus.Get("SessionSettings", "SessionName",        settings.ServerName);
-        settings.ServerPassword = gus.Get("SessionSettings", "ServerPassword",     settings.ServerPassword);
-        settings.AdminPassword  = gus.Get("SessionSettings", "ServerAdminPassword",settings.AdminPassword);
         settings.MaxPlayers     = gus.GetInt ("SessionSettings", "MaxPlayers",     settings.MaxPlayers);
         settings.QueryPort      = gus.GetInt ("SessionSettings", "QueryPort",      settings.QueryPort);
 
         // GameUserSettings [ServerSettings]
+        settings.ServerPassword = gus.Get("ServerSettings", "ServerPassword",     settings.ServerPassword);
+        settings.AdminPassword  = gus.Get("ServerSettings", "ServerAdminPassword",settings.AdminPassword);
         settings.PvE                    = gus.GetBool ("ServerSettings", "ServerPVE",                   settings.PvE);
         settings.ServerHardcore         = gus.GetBool ("ServerSettings", "ServerHardcore",              settings.ServerHardcore);
         settings.CrosshairEnabled       = gus.GetBool ("ServerSettings", "ServerCrosshair",             settings.CrosshairEnabled);
@@ -79,8 +80,8 @@ public static class ConfigImportService
             var tVal = game.GetRaw("/script/shootergame.shootergamemode", tKey);
 
             if (pVal != null) { pls.Player[i]    = ParseFloat(pVal); anyCustom = true; }
-            if (wVal != null) { pls.DinoWild[i]  = ParseFloat(wVal); }
-            if (tVal != null) { pls.DinoTamed[i] = ParseFloat(tVal); }
+            if (wVal != null) { pls.DinoWild[i]  = ParseFloat(wVal); anyCustom = true; }
+            if (tVal != null) { pls.DinoTamed[i] = ParseFloat(tVal); anyCustom = true; }
         }
         settings.UseCustomPerLevelStats = anyCustom;
 
@@ -108,7 +109,8 @@ public static class ConfigImportService
             int eq = kv.IndexOf('=');
             if (eq < 0) continue;
             string key = kv[..eq].Trim();
-            string val = kv[(eq+1)..].Trim().Trim('"');
+            string val = kv[(eq+1)..].Trim();
+            if (val.Length > 1 && val[0] == '"' && val[^1] == '"') val = Regex.Replace(val[1..^1], @"\\(.)", "$1");
 
             switch (key)
             {
@@ -158,14 +160,18 @@ public static class ConfigImportService
 
     // ── Helpers ────────────────────────────────────────────────────────────
 
-    /// <summary>Split a comma-separated list but ignore commas inside parentheses.</summary>
+    /// <summary>Split a comma-separated list but ignore commas inside parentheses and quoted strings.</summary>
     private static IEnumerable<string> SplitTopLevel(string s)
     {
         int depth  = 0;
         int start  = 0;
+        bool quoted = false;
         for (int i = 0; i < s.Length; i++)
         {
-            if (s[i] == '(') depth++;
+            if (quoted && s[i] == '\\') i++;
+            else if (s[i] == '"') quoted = !quoted;
+            else if (quoted) continue;
+            else if (s[i] == '(') depth++;
             else if (s[i] == ')') depth--;
             else if (s[i] == ',' && depth == 0)
             {

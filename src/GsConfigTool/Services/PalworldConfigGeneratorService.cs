@@ -15,6 +15,7 @@ public static class PalworldConfigGeneratorService
 
     private static string F(float val) => val.ToString("0.000000", CultureInfo.InvariantCulture);
     private static string B(bool val)  => val ? "True" : "False";
+    private static string Q(string val) => $"\"{val.Replace("\\", "\\\\").Replace("\"", "\\\"")}\"";
 
     // ── Public API ─────────────────────────────────────────────────────────
 
@@ -72,17 +73,17 @@ public static class PalworldConfigGeneratorService
             $"bEnableDefenseOtherGuildPlayer={B(s.bEnableDefenseOtherGuildPlayer)}",
             $"CoopPlayerMaxNum={s.CoopPlayerMaxNum}",
             $"ServerPlayerMaxNum={s.ServerPlayerMaxNum}",
-            $"ServerName=\"{s.ServerName}\"",
-            $"ServerDescription=\"{s.ServerDescription}\"",
-            $"AdminPassword=\"{s.AdminPassword}\"",
-            $"ServerPassword=\"{s.ServerPassword}\"",
+            $"ServerName={Q(s.ServerName)}",
+            $"ServerDescription={Q(s.ServerDescription)}",
+            $"AdminPassword={Q(s.AdminPassword)}",
+            $"ServerPassword={Q(s.ServerPassword)}",
             $"PublicPort={s.PublicPort}",
-            $"PublicIP=\"{s.PublicIP}\"",
+            $"PublicIP={Q(s.PublicIP)}",
             $"RCONEnabled={B(s.RCONEnabled)}",
             $"RCONPort={s.RCONPort}",
-            $"Region=\"{s.Region}\"",
+            $"Region={Q(s.Region)}",
             $"bUseAuth={B(s.bUseAuth)}",
-            $"BanListURL=\"{s.BanListURL}\"",
+            $"BanListURL={Q(s.BanListURL)}",
         };
 
         sb.Append(string.Join(",", parts));
