@@ -198,7 +198,7 @@ public class ArkConfigViewModel : BaseViewModel
         get => _settings.AllowCaveBuildingPVE;
         set { _settings.AllowCaveBuildingPVE = value; OnPropertyChanged(); MarkDirty(); }
     }
-    public bool AutoSavePeriodMinutes
+    public float AutoSavePeriodMinutes
     {
         get => _settings.AutoSavePeriodMinutes;
         set { _settings.AutoSavePeriodMinutes = value; OnPropertyChanged(); MarkDirty(); }
@@ -275,7 +275,13 @@ public class ArkConfigViewModel : BaseViewModel
         _project.Description = ProjectDescription;
         _project.ConfigJson = JsonSerializer.Serialize(_settings);
 
-        await _db.SaveProjectAsync(_project);
+        try { await _db.SaveProjectAsync(_project); }
+        catch (Exception ex)
+        {
+            System.Windows.MessageBox.Show($"Projekt konnte nicht gespeichert werden:\n{ex.Message}", "Fehler",
+                System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            return;
+        }
         IsDirty = false;
         System.Windows.MessageBox.Show("Projekt gespeichert!", "Gespeichert",
             System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
@@ -311,7 +317,7 @@ public class ArkConfigViewModel : BaseViewModel
         if (result != System.Windows.MessageBoxResult.Yes) return;
 
         _settings = new ArkServerSettings { Game = _project.Game };
-        OnPropertyChanged();
+        OnPropertyChanged(string.Empty);
         MarkDirty();
     }
 }

@@ -53,7 +53,11 @@ public class MainViewModel : BaseViewModel
 
     private async Task InitAsync()
     {
-        await _db.InitializeAsync();
+        try { await _db.InitializeAsync(); }
+        catch (Exception ex)
+        {
+            System.Windows.MessageBox.Show($"Datenbank konnte nicht geöffnet werden:\n{ex.Message}", "Fehler", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+        }
         NavigateTo("Home");
     }
 

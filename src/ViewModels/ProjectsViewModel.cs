@@ -58,9 +58,16 @@ public class ProjectsViewModel : BaseViewModel
     private async Task LoadAsync()
     {
         IsLoading = true;
-        var list = await _db.GetAllProjectsAsync();
-        Projects = new ObservableCollection<ServerProject>(list);
-        IsLoading = false;
+        try
+        {
+            var list = await _db.GetAllProjectsAsync();
+            Projects = new ObservableCollection<ServerProject>(list);
+        }
+        catch (Exception ex)
+        {
+            System.Windows.MessageBox.Show($"Projekte konnten nicht geladen werden:\n{ex.Message}", "Fehler", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+        }
+        finally { IsLoading = false; }
     }
 
     private async void DeleteSelected()
@@ -72,7 +79,12 @@ public class ProjectsViewModel : BaseViewModel
             System.Windows.MessageBoxButton.YesNo,
             System.Windows.MessageBoxImage.Warning);
         if (result != System.Windows.MessageBoxResult.Yes) return;
-        await _db.DeleteProjectAsync(SelectedProject.Id);
+        try { await _db.DeleteProjectAsync(SelectedProject.Id); }
+        catch (Exception ex)
+        {
+            System.Windows.MessageBox.Show($"Projekt konnte nicht gelöscht werden:\n{ex.Message}", "Fehler", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            return;
+        }
         await LoadAsync();
     }
 }

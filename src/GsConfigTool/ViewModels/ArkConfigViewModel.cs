@@ -341,7 +341,12 @@ public class ArkConfigViewModel : BaseViewModel
         _project.Name = ProjectName;
         _project.Description = ProjectDescription;
         _project.ConfigJson = JsonSerializer.Serialize(_settings);
-        await _db.SaveProjectAsync(_project);
+        try { await _db.SaveProjectAsync(_project); }
+        catch (Exception ex)
+        {
+            System.Windows.MessageBox.Show($"Projekt konnte nicht gespeichert werden:\n{ex.Message}", "Fehler", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            return;
+        }
         IsDirty = false;
         System.Windows.MessageBox.Show("Projekt gespeichert!", "Gespeichert", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information);
     }
