@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace GsConfigTool.ViewModels;
+namespace GsConfigTool.Helpers;
 
 public class RelayCommand : ICommand
 {
