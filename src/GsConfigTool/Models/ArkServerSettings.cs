@@ -176,12 +176,12 @@ namespace GsConfigTool.Models
         // indices 0..11 correspond to stat indices:
         // 0=Health, 1=Stamina, 2=Torpidity, 3=Oxygen, 4=Food, 5=Water,
         // 6=Temperature, 7=Weight, 8=MeleeDamage, 9=MovementSpeed, 10=Fortitude, 11=CraftingSpeed
-        public float[] Player { get; set; } = Enumerable.Repeat(1f, 12).ToArray();
-        public float[] PlayerTamed { get; set; } = Enumerable.Repeat(1f, 12).ToArray();
-        public float[] DinoWild { get; set; } = Enumerable.Repeat(1f, 12).ToArray();
-        public float[] DinoTamed { get; set; } = Enumerable.Repeat(1f, 12).ToArray();
-        public float[] DinoTamedAdd { get; set; } = Enumerable.Repeat(1f, 12).ToArray();
-        public float[] DinoTamedAffinity { get; set; } = Enumerable.Repeat(1f, 12).ToArray();
+        public float[] Player { get; set; } = Enumerable.Repeat(1f, StatNames.Length).ToArray();
+        public float[] PlayerTamed { get; set; } = Enumerable.Repeat(1f, StatNames.Length).ToArray();
+        public float[] DinoWild { get; set; } = Enumerable.Repeat(1f, StatNames.Length).ToArray();
+        public float[] DinoTamed { get; set; } = Enumerable.Repeat(1f, StatNames.Length).ToArray();
+        public float[] DinoTamedAdd { get; set; } = Enumerable.Repeat(1f, StatNames.Length).ToArray();
+        public float[] DinoTamedAffinity { get; set; } = Enumerable.Repeat(1f, StatNames.Length).ToArray();
 
         public static readonly string[] StatNames =
             { "Health", "Stamina", "Torpidity", "Oxygen", "Food", "Water",

@@ -45,7 +45,7 @@ public static class ArkConfigGeneratorService
         if (s.UseCustomPerLevelStats)
         {
             var stats = s.PerLevelStats;
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < PerLevelStats.StatNames.Length; i++)
             {
                 sb.AppendLine($"PerLevelStatsMultiplier_Player[{i}]={F(stats.Player[i])}");
                 sb.AppendLine($"PerLevelStatsMultiplier_DinoWild[{i}]={F(stats.DinoWild[i])}");

@@ -69,7 +69,7 @@ public static class ConfigImportService
         // Game.ini PerLevelStatsMultipliers
         var pls = settings.PerLevelStats;
         bool anyCustom = false;
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < PerLevelStats.StatNames.Length; i++)
         {
             string pKey = $"PerLevelStatsMultiplier_Player[{i}]";
             string wKey = $"PerLevelStatsMultiplier_DinoWild[{i}]";

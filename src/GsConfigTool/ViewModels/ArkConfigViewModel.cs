@@ -320,7 +320,7 @@ public class ArkConfigViewModel : BaseViewModel
     {
         var s = _settings.PerLevelStats;
         var rows = new ObservableCollection<PerLevelStatRow>();
-        for (int i = 0; i < 12; i++)
+        for (int i = 0; i < PerLevelStats.StatNames.Length; i++)
             rows.Add(new PerLevelStatRow
             {
                 Index = i,
