@@ -1,5 +1,7 @@
 using System.IO;
+using System.Reflection;
 using System.Text.Json;
+using GsConfigTool.Models;
 
 namespace GsConfigTool.Services;
 
@@ -8,32 +10,32 @@ namespace GsConfigTool.Services;
 /// </summary>
 public static class EngramLibraryService
 {
-    private static readonly System.Lazy<IReadOnlyList<ArkEngram>> _engrams =
+    private static readonly Lazy<IReadOnlyList<ArkEngram>> _engrams =
         new(LoadEngrams);
 
-    private static readonly System.Lazy<IReadOnlyList<ArkLootContainer>> _lootContainers =
+    private static readonly Lazy<IReadOnlyList<ArkLootContainer>> _lootContainers =
         new(LoadLootContainers);
 
     public static IReadOnlyList<ArkEngram> Engrams => _engrams.Value;
     public static IReadOnlyList<ArkLootContainer> LootContainers => _lootContainers.Value;
 
     /// <summary>Returns engrams compatible with the given game type.</summary>
-    public static IReadOnlyList<ArkEngram> GetEngramsForGame(GsConfigTool.Models.GameType gameType)
+    public static IReadOnlyList<ArkEngram> GetEngramsForGame(GameType gameType)
     {
         return Engrams.Where(e =>
             e.GameType == "Both" ||
-            (gameType == GsConfigTool.Models.GameType.ArkSurvivalEvolved && e.GameType == "ASE") ||
-            (gameType == GsConfigTool.Models.GameType.ArkSurvivalAscended && e.GameType == "ASA")
+            (gameType == GameType.ArkSurvivalEvolved && e.GameType == "ASE") ||
+            (gameType == GameType.ArkSurvivalAscended && e.GameType == "ASA")
         ).ToList();
     }
 
     /// <summary>Returns loot containers compatible with the given game type.</summary>
-    public static IReadOnlyList<ArkLootContainer> GetLootContainersForGame(GsConfigTool.Models.GameType gameType)
+    public static IReadOnlyList<ArkLootContainer> GetLootContainersForGame(GameType gameType)
     {
         return LootContainers.Where(c =>
             c.GameType == "Both" ||
-            (gameType == GsConfigTool.Models.GameType.ArkSurvivalEvolved && c.GameType == "ASE") ||
-            (gameType == GsConfigTool.Models.GameType.ArkSurvivalAscended && c.GameType == "ASA")
+            (gameType == GameType.ArkSurvivalEvolved && c.GameType == "ASE") ||
+            (gameType == GameType.ArkSurvivalAscended && c.GameType == "ASA")
         ).ToList();
     }
 
@@ -41,14 +43,14 @@ public static class EngramLibraryService
     {
         try
         {
-            var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            var assembly = Assembly.GetExecutingAssembly();
             var resourceName = "GsConfigTool.Data.ArkEngrams.json";
             using var stream = assembly.GetManifestResourceStream(resourceName);
             if (stream == null) return Array.Empty<ArkEngram>();
 
             using var reader = new StreamReader(stream);
             var json = reader.ReadToEnd();
-            var result = System.Text.Json.JsonSerializer.Deserialize<IReadOnlyList<ArkEngram>>(json);
+            var result = JsonSerializer.Deserialize<IReadOnlyList<ArkEngram>>(json);
             return result ?? Array.Empty<ArkEngram>();
         }
         catch
@@ -61,14 +63,14 @@ public static class EngramLibraryService
     {
         try
         {
-            var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+            var assembly = Assembly.GetExecutingAssembly();
             var resourceName = "GsConfigTool.Data.ArkLootContainers.json";
             using var stream = assembly.GetManifestResourceStream(resourceName);
             if (stream == null) return Array.Empty<ArkLootContainer>();
 
             using var reader = new StreamReader(stream);
             var json = reader.ReadToEnd();
-            var result = System.Text.Json.JsonSerializer.Deserialize<IReadOnlyList<ArkLootContainer>>(json);
+            var result = JsonSerializer.Deserialize<IReadOnlyList<ArkLootContainer>>(json);
             return result ?? Array.Empty<ArkLootContainer>();
         }
         catch
